@@ -56,6 +56,7 @@ public class MenuController : MonoBehaviour {
 	public Text FOVText;
 	public Text sensitivityText;
 	public Text invertText;
+	public Text fullscreenText;
 	public Text volumeText;
 	public Slider volumeSlider;
 
@@ -238,6 +239,12 @@ public class MenuController : MonoBehaviour {
 	}
 
 	void SetFullscreenText(){
+		if(fullscreenSelected){
+			fullscreenText.text = "FULLSCREEN";
+		}
+		else{
+			fullscreenText.text = "WINDOWED";
+		}
 	}
 
 	void SetQualityText(){
