@@ -75,6 +75,7 @@ namespace UnityEngine
 
         public static void Load(int level)
         {
+            foreach (GameObject g in objects) g.inScene = false;
             objects.Clear();
             routines.Clear();
             Physics.Clear();
