@@ -225,10 +225,11 @@ namespace UnityEngine
             Dictionary<(Collider, Collider), Vector3> impulses = new Dictionary<(Collider, Collider), Vector3>();
             for (int oi = 0; oi < order.Length; oi++)
             {
-                int i = order[oi];
-                for (int oj = oi + 1; oj < order.Length && boxes[order[oj]].min.x <= boxes[i].max.x; oj++)
+                int first = order[oi];
+                for (int oj = oi + 1; oj < order.Length && boxes[order[oj]].min.x <= boxes[first].max.x; oj++)
                 {
-                    int j = order[oj];
+                    // Each pair is named in scene order, so that it is the same pair from step to step.
+                    int i = Math.Min(first, order[oj]), j = Math.Max(first, order[oj]);
                     Collider a = colliders[i], b = colliders[j];
                     if ((bodyOf[i] == null && bodyOf[j] == null) || bodyOf[i] == bodyOf[j]) continue;
                     if (ignored[a.gameObject.layer, b.gameObject.layer]) continue;
@@ -305,7 +306,7 @@ namespace UnityEngine
             if (approach >= 0) return Vector3.zero;
 
             float ma = movesA ? ra.mass : 0f, mb = movesB ? rb.mass : 0f;
-            float common = (ma * Vector3.Dot(va, n) + mb * Vector3.Dot(vb, n)) / (ma + mb);
+            float common = !movesA ? Vector3.Dot(va, n) : !movesB ? Vector3.Dot(vb, n) : (ma * Vector3.Dot(va, n) + mb * Vector3.Dot(vb, n)) / (ma + mb);
             Vector3 dva = n * (common - Vector3.Dot(va, n)), dvb = n * (common - Vector3.Dot(vb, n));
 
             float friction = ((a.material == null ? 0.6f : a.material.dynamicFriction) + (b.material == null ? 0.6f : b.material.dynamicFriction)) * 0.5f;
