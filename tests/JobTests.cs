@@ -1,0 +1,198 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>One test for each job of the game, run from the start as a player runs it.</summary>
+public class JobTests
+{
+    static readonly Vector3 OutOfTheWay = new Vector3(-999, -999, -999);
+
+    [Fact]
+    public void StartUpShowsTheSplashThenBootsTheGameToItsMenu()
+    {
+        Cursor.visible = true;
+        Play play = new Play(0);
+        play.Do("frames 2");
+        Assert.False(Cursor.visible);
+        Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+        Assert.Equal(Mathf.Pow(0.75f, 2.5f), AudioListener.volume, 4);
+
+        string status = play.Do("frames 160");
+        Assert.Contains("level 1", play.Log.ToString());
+        Assert.Contains("trigger StartMenu", play.Log.ToString());
+        Assert.Contains("menu=True cursor=visible", status);
+        Assert.Contains("sound=Menu", status);
+        Assert.Equal(1, Time.timeScale);
+        Assert.Equal(130, GameController.instance.AlterTVMaterials[0].GetInt("_WriteValue"));
+        Assert.Equal(OutOfTheWay, GameController.instance.centreBubble.transform.position);
+        Assert.True(Player.instance.myRigidbody.isKinematic);
+
+        var tapes = Play.Tapes();
+        Assert.Equal(200, tapes.Select(t => t.name).Distinct().Count());
+        foreach (Television tv in GameController.instance.televisions)
+        {
+            Assert.All(tapes, t => Assert.True(Vector3.Distance(t.position, tv.transform.position) > 3));
+        }
+    }
+
+    [Fact]
+    public void MenuTapesFallAndComeBackWithNewTitles()
+    {
+        Play play = new Play();
+        var menuTapes = Engine.Objects.Where(g => g.name == "MenuTape").ToList();
+        Assert.Equal(30, menuTapes.Count);
+        Assert.All(menuTapes, g => Assert.NotEqual("", g.GetComponent<MenuTape>().tapeText.text));
+
+        GameObject lowest = menuTapes.Where(g => g.transform.position.y > 185).OrderBy(g => g.transform.position.y).First();
+        string title = lowest.GetComponent<MenuTape>().tapeText.text;
+        float y = lowest.transform.position.y;
+        play.Do("frames 80");
+        Assert.True(lowest.transform.position.y > y);
+        Assert.NotEqual(title, lowest.GetComponent<MenuTape>().tapeText.text);
+
+        play.StartGame();
+        Assert.All(menuTapes, g => Assert.False(g.activeSelf));
+        play.Do("key Escape", "frames 30");
+        Assert.All(menuTapes, g => Assert.True(g.activeSelf));
+    }
+
+    [Fact]
+    public void StartGamePlaysAndEscapePauses()
+    {
+        Play play = new Play();
+        play.Do("ui StartGame");
+        Assert.False(Cursor.visible);
+        string status = play.Do("frames 55");
+        Assert.Contains("menu=False cursor=hidden", status);
+        Assert.Equal("1. CONTINUE", MenuController.instance.startText.text);
+        Assert.True(Player.instance.playerCamera.enabled);
+        Assert.False(Player.instance.myRigidbody.isKinematic);
+
+        status = play.Do("key Escape", "frames 30");
+        Assert.Contains("trigger ShowGameMenu", play.Log.ToString());
+        Assert.Contains("menu=True cursor=visible", status);
+        Assert.True(Player.instance.myRigidbody.isKinematic);
+        Assert.True(MenuController.instance.mainMenuCanvasGroup.interactable);
+
+        Assert.Contains("menu=False", play.Do("ui StartGame", "frames 55"));
+        Player.instance.TogglePause();
+        Assert.True(Player.instance.myRigidbody.isKinematic);
+        Player.instance.TogglePause();
+        Assert.False(Player.instance.myRigidbody.isKinematic);
+    }
+
+    [Fact]
+    public void OptionsChangeShowAndApplyEachSetting()
+    {
+        Play play = new Play();
+        play.Do("ui ToggleOptionsMenu", "frames 30");
+        MenuController menu = MenuController.instance;
+        Assert.True(menu.optionsMenuCanvasGroup.interactable);
+        Assert.Equal(new[] { "70", "5", "MEDIUM", "WINDOWED", "NORMAL", "75%" },
+            new[] { menu.FOVText.text, menu.sensitivityText.text, menu.qualityText.text, menu.fullscreenText.text, menu.invertText.text, menu.volumeText.text });
+
+        play.Do("ui ChangeFOV 5", "ui ChangeQuality 1", "ui ChangeSensitivity -1", "ui ToggleInvert", "ui ChangeVolume 0.4", "ui ToggleFullscreen", "ui ChangeResolution 1", "ui ApplyScreenSettings", "frames 3");
+        Assert.Equal(new[] { "75", "4", "HIGH", "FULLSCREEN", "INVERTED", "40%" },
+            new[] { menu.FOVText.text, menu.sensitivityText.text, menu.qualityText.text, menu.fullscreenText.text, menu.invertText.text, menu.volumeText.text });
+        Assert.Equal(75, Player.instance.playerCamera.fieldOfView);
+        Assert.Equal(Mathf.Lerp(0.5f, 5f, 0.4f), Player.instance.mouseSensitivity.x, 4);
+        Assert.True(Player.instance.invertMouse);
+        Assert.Equal(4, QualitySettings.antiAliasing);
+        Assert.Equal(Mathf.Pow(0.4f, 2.5f), AudioListener.volume, 4);
+        Assert.Equal((1600, 900, true), (Screen.width, Screen.height, Screen.fullScreen));
+
+        play.Do("ui PlayClick", "ui ToggleOptionsMenu", "frames 30");
+        Assert.True(menu.mainMenuCanvasGroup.interactable);
+        Assert.False(menu.optionsMenuCanvasGroup.interactable);
+    }
+
+    [Fact]
+    public void MenuQuitFadesOutAndQuits()
+    {
+        Play play = new Play();
+        Assert.Contains("sound=Off", play.Do("ui MenuQuit"));
+        Assert.False(Cursor.visible);
+        play.Do("frames 60");
+        Assert.True(Engine.quit);
+        Assert.Contains("\nquit", play.Log.ToString());
+    }
+
+    [Fact]
+    public void ThePlayerWalksLooksJumpsDucksZoomsAndTakesScreenshots()
+    {
+        Play play = new Play();
+        play.StartGame();
+        Player p = Player.instance;
+        play.Do("axis Vertical 1", "axis Mouse X 1", "frames 30", "axis Vertical 0", "axis Mouse X 0", "frames 20");
+        Assert.True(p.transform.position.z > 0.5f);
+        Assert.True(p.playerCameraTransform.forward.x > 0.1f);
+
+        play.Do("axis Mouse Y -10", "frames 50", "axis Mouse Y 0", "frames 20");
+        Assert.Equal(-Mathf.Sin(80 * Mathf.PI / 180), p.playerCameraTransform.forward.y, 3);
+
+        play.Do("key Jump", "frames 5");
+        Assert.True(p.transform.position.y > 0.1f);
+        Assert.Contains("grounded=True", play.Do("frames 100"));
+
+        play.Do("hold Duck", "frames 30");
+        Assert.Equal(0.9f, p.playerHeadTransform.localPosition.y, 2);
+        play.Do("release Duck", "frames 30");
+        Assert.Equal(1.6f, p.playerHeadTransform.localPosition.y, 2);
+
+        Assert.Contains("fov=30.0", play.Do("hold Mouse2", "frames 40"));
+        Assert.Contains("fov=70.0", play.Do("release Mouse2", "frames 40"));
+
+        play.Do("key R");
+        Assert.Contains("screenshot Tapes", play.Log.ToString());
+    }
+
+    [Fact]
+    public void ATapeIsOutlinedPickedUpHeldAndThrown()
+    {
+        Play play = new Play();
+        play.StartGame();
+        Rigidbody tape = play.LookAtTape();
+        Assert.Equal(tape.position, Player.instance.tapeOutline.position);
+
+        string status = play.Do("key Mouse0");
+        int seed = int.Parse(tape.name);
+        Assert.Equal(seed, GameController.instance.currentTapeSeed);
+        Assert.Contains("held=" + seed + ":\"" + VideoGenerator.GetTitle(seed) + "\"", status);
+        Assert.Contains("outline=-", status);
+
+        play.Do("axis Mouse Y 1", "frames 18", "axis Mouse Y 0", "frames 20");
+        Assert.True(Vector3.Distance(tape.position, Player.instance.holdPosition.position) < 0.2f);
+
+        Assert.Contains("held=-", play.Do("key Mouse0", "frames 50"));
+        Assert.False(tape.isKinematic);
+        Assert.Equal(10, tape.gameObject.layer);
+        Assert.True(tape.position.z > 2);
+    }
+
+    [Fact]
+    public void ATapeInTheTempleTVOpensTheSameTempleEachTime()
+    {
+        Play play = new Play();
+        play.StartGame();
+        Rigidbody tape = play.Insert(2);
+        Assert.Contains("worlds=8", play.Do("frames 1"));
+        Assert.True(GameController.instance.televisions[2].tvOnRenderer.enabled);
+        Assert.Equal(0, GameController.instance.templeMaterial.GetInt("_RefValue"));
+        var parts = TempleParts();
+        Assert.NotEmpty(parts);
+
+        play.Eject(2);
+        Assert.Empty(TempleParts());
+        GameController.instance.currentTapeSeed = 0;
+        tape.position = Player.instance.transform.position + new Vector3(0, 0.02f, 1.36f);
+        play.GoTo(0, 0);
+        Assert.Equal(tape, play.Insert(2));
+        Assert.Equal(parts, TempleParts());
+    }
+
+    static Vector3[] TempleParts()
+    {
+        return Engine.Objects.Where(g => g.name == "Column" || g.name == "Block" || g.name == "Arch")
+            .Select(g => g.transform.position).Where(p => p != OutOfTheWay).OrderBy(p => p.x).ThenBy(p => p.y).ThenBy(p => p.z).ToArray();
+    }
+}
