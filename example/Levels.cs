@@ -226,6 +226,8 @@ public static class Levels
     {
         GameObject g = Shape(name, Vector3.zero, m).gameObject;
         g.layer = BubbleLayer;
+        // The bubble's shader draws it at its material's scale; its collider is a fifth of that.
+        g.transform.localScale = Vector3.one * 0.2f;
         g.AddComponent<Rigidbody>().useGravity = false;
         g.AddComponent<SphereCollider>();
         Bubble b = g.AddComponent<Bubble>();
@@ -369,8 +371,8 @@ public static class Levels
         a.maxScale = 1;
         a.figureStartFade = 8;
         a.figureEndFade = 4;
-        a.minRepelForce = 40;
-        a.maxRepelForce = 5;
+        a.minRepelForce = 200;
+        a.maxRepelForce = 20;
         a.minRepelDistance = 1;
         a.maxRepelDistance = 4;
         a.maxFaceAngle = 45;

@@ -196,3 +196,107 @@ public class JobTests
             .Select(g => g.transform.position).Where(p => p != OutOfTheWay).OrderBy(p => p.x).ThenBy(p => p.y).ThenBy(p => p.z).ToArray();
     }
 }
+
+public class WorldJobTests
+{
+    static readonly Vector3 OutOfTheWay = new Vector3(-999, -999, -999);
+
+    [Fact]
+    public void EjectingATapeClosesItsWorldAndDropsTheTape()
+    {
+        Play play = new Play();
+        play.StartGame();
+        Rigidbody tape = play.Insert(1);
+        GameController gc = GameController.instance;
+        Assert.Contains("worlds=4", play.Do("frames 1"));
+        Assert.NotEqual(OutOfTheWay, gc.centreBubble.transform.position);
+
+        play.Eject(1);
+        string status = play.Do("frames 1");
+        Assert.Contains("worlds=0 spheres=0.00,0.00,0.00 sound=Menu", status);
+        Assert.Equal(OutOfTheWay, gc.mirrorBubbles[3].transform.position);
+        Assert.False(MusicController.instance.audioSources[1].isPlaying);
+        Assert.False(tape.isKinematic);
+        Assert.Equal(10, tape.gameObject.layer);
+        Assert.True(gc.televisions[1].isUseable);
+        Assert.False(gc.televisions[1].tvOnRenderer.enabled);
+    }
+
+    [Fact]
+    public void EachPlayingTrackPlaysNotesAndDrivesItsWorld()
+    {
+        Play play = new Play();
+        play.StartGame();
+        play.Insert(0);
+        AudioSource source = MusicController.instance.audioSources[0];
+        bool played = false, backwards = false;
+        for (int i = 0; i < 400; i++)
+        {
+            int before = source.timeSamples;
+            play.Do("frames 1");
+            played |= source.isPlaying && source.timeSamples != before;
+            backwards |= source.isPlaying && source.pitch < 0;
+        }
+        Assert.True(played && backwards);
+        Assert.Contains("sound=TV", play.Do("frames 1"));
+        Assert.False(GameController.instance.skyRenderer.enabled);
+
+        MusicController.instance.FadeSoundOut(0);
+        MusicController.instance.FadeBackToGame(0);
+        Assert.Contains("sound=TV", play.Do("frames 1"));
+    }
+
+    [Fact]
+    public void AHitMirrorBubblePushesTheOtherThreeMirrored()
+    {
+        Play play = new Play();
+        play.StartGame();
+        play.Insert(1);
+        Bubble[] mirror = GameController.instance.mirrorBubbles;
+        play.GoTo(0, -4);
+        mirror[0].transform.position = new Vector3(0, 1, -3.4f + mirror[0].GetComponent<SphereCollider>().radius * 0.2f);
+        Player.instance.myRigidbody.velocity = new Vector3(0, 0, 5);
+        play.Do("frames 10");
+        Vector3 v1 = mirror[1].GetComponent<Rigidbody>().velocity, v2 = mirror[2].GetComponent<Rigidbody>().velocity;
+        Assert.True(v1.magnitude > 0.1f);
+        Assert.Equal(Vector3.Scale(v1, new Vector3(-1, 1, -1)), v2);
+    }
+
+    [Fact]
+    public void TheApparitionComesWithTheThirdWorldAndLeavesOnAnEject()
+    {
+        Play play = new Play();
+        play.StartGame();
+        for (int tv = 0; tv < 3; tv++) play.Insert(tv);
+        Apparition a = Apparition.instance;
+        Assert.Contains("worlds=14", play.Do("frames 1"));
+        Assert.True(GameController.instance.altGroundRenderer.enabled);
+        Assert.NotEqual(OutOfTheWay, GameController.instance.TVBubbles[0].transform.position);
+        Assert.True(a.enabled);
+        Assert.InRange(a.transform.position.x, 10, 16);
+        string[] talk = a.talkAsset.text.ToUpper().Split(' ');
+        Assert.All(a.subText.text.Split(' '), word => Assert.Contains(word, talk));
+        Assert.Contains(a.GetComponent<AudioSource>().clip, a.voiceClips);
+        play.PickUpTape();
+        play.GoTo(a.transform.position.x - 25, 0);
+        play.Do("frames 2");
+        float far = a.apparitionMaterial.GetFloat("_Scale");
+        play.GoTo(a.transform.position.x, -6);
+        Assert.Contains("held=-", play.Do("frames 5"));
+        Assert.True(a.apparitionMaterial.GetFloat("_Scale") > far);
+        Assert.False(Player.instance.canGrab);
+        Assert.True(a.figureRenderer.enabled);
+        play.Do("frames 60");
+        Vector3 toPlayer = Player.instance.transform.position - a.figure.transform.position;
+        toPlayer.y = 0;
+        Assert.True(Vector3.Angle(a.figure.transform.forward, toPlayer) < a.maxFaceAngle);
+
+        play.GoTo(a.transform.position.x, -2);
+        play.Do("frames 20");
+        Assert.True(Player.instance.transform.position.z < -2.5f);
+
+        play.Eject(0);
+        Assert.False(a.enabled);
+        Assert.Contains("subtitle=-", play.Do("frames 1"));
+    }
+}

@@ -43,7 +43,7 @@ public class Play
 
     public static List<Rigidbody> Tapes()
     {
-        return Engine.Objects.Where(g => g.activeInHierarchy && int.TryParse(g.name, out int seed))
+        return Engine.Objects.Where(g => g.activeInHierarchy && g.layer == Levels.TapeLayer && int.TryParse(g.name, out int seed))
             .Select(g => g.GetComponent<Rigidbody>()).OrderBy(r => Vector3.Distance(r.position, Player.instance.transform.position)).ToList();
     }
 
