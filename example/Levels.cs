@@ -226,8 +226,8 @@ public static class Levels
     {
         GameObject g = Shape(name, Vector3.zero, m).gameObject;
         g.layer = BubbleLayer;
-        // The bubble's shader draws it at its material's scale; its collider is a fifth of that.
-        g.transform.localScale = Vector3.one * 0.2f;
+        // The bubble's shader draws it at its material's scale; its collider is half of that.
+        g.transform.localScale = Vector3.one * 0.5f;
         g.AddComponent<Rigidbody>().useGravity = false;
         g.AddComponent<SphereCollider>();
         Bubble b = g.AddComponent<Bubble>();

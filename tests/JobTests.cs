@@ -254,7 +254,7 @@ public class WorldJobTests
         play.Insert(1);
         Bubble[] mirror = GameController.instance.mirrorBubbles;
         play.GoTo(0, -4);
-        mirror[0].transform.position = new Vector3(0, 1, -3.4f + mirror[0].GetComponent<SphereCollider>().radius * 0.2f);
+        mirror[0].transform.position = new Vector3(0, 1, -3.4f + mirror[0].GetComponent<SphereCollider>().radius * 0.5f);
         Player.instance.myRigidbody.velocity = new Vector3(0, 0, 5);
         play.Do("frames 10");
         Vector3 v1 = mirror[1].GetComponent<Rigidbody>().velocity, v2 = mirror[2].GetComponent<Rigidbody>().velocity;
