@@ -23,7 +23,6 @@ namespace UnityEngine
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
-        public static float Abs(float f) { return Math.Abs(f); }
         public static int Abs(int i) { return Math.Abs(i); }
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static float Sin(float f) { return (float)Math.Sin(f); }
@@ -75,7 +74,6 @@ namespace UnityEngine
         public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
         public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return a + (b - a) * Mathf.Clamp01(t); }
-        public static Vector3 ClampMagnitude(Vector3 v, float max) { float m = v.magnitude; return m > max ? v * (max / m) : v; }
         public static float Angle(Vector3 a, Vector3 b)
         {
             return (float)Math.Acos(Mathf.Clamp(Dot(a.normalized, b.normalized), -1f, 1f)) / Mathf.Deg2Rad;
@@ -206,13 +204,11 @@ namespace UnityEngine
     /// <summary>One global generator: setting seed restarts the sequence.</summary>
     public static class Random
     {
-        static int currentSeed;
         static ulong state = 0x2545F4914F6CDD1DUL;
 
         public static int seed
         {
-            get { return currentSeed; }
-            set { currentSeed = value; state = ((ulong)(uint)value + 1UL) * 0x9E3779B97F4A7C15UL; Next(); }
+            set { state = ((ulong)(uint)value + 1UL) * 0x9E3779B97F4A7C15UL; Next(); }
         }
 
         static ulong Next()

@@ -31,7 +31,6 @@ namespace UnityEngine
     public class Collision
     {
         public Vector3 impulse { get; internal set; }
-        public Collider collider { get; internal set; }
     }
 
     public abstract class Collider : Component
@@ -114,7 +113,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+        static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
         static readonly bool[,] ignored = new bool[32, 32];
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
         static HashSet<(Collider, Collider)> inTrigger = new HashSet<(Collider, Collider)>();
@@ -260,8 +259,8 @@ namespace UnityEngine
             {
                 if (touching.Contains((a, b))) continue;
                 Vector3 impulse = impulses[(a, b)];
-                Engine.Send(a.gameObject, "OnCollisionEnter", new Collision { impulse = impulse, collider = b });
-                Engine.Send(b.gameObject, "OnCollisionEnter", new Collision { impulse = -impulse, collider = a });
+                Engine.Send(a.gameObject, "OnCollisionEnter", new Collision { impulse = impulse });
+                Engine.Send(b.gameObject, "OnCollisionEnter", new Collision { impulse = -impulse });
             }
             inTrigger = nowInTrigger;
             touching = nowTouching;
