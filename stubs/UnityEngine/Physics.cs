@@ -185,11 +185,7 @@ namespace UnityEngine
             List<Collider> colliders = Colliders();
             HashSet<Rigidbody> bodies = new HashSet<Rigidbody>();
             Rigidbody[] bodyOf = new Rigidbody[colliders.Count];
-            for (int i = 0; i < colliders.Count; i++)
-            {
-                bodyOf[i] = colliders[i].GetComponent<Rigidbody>();
-                if (bodyOf[i] != null) bodies.Add(bodyOf[i]);
-            }
+            for (int i = 0; i < colliders.Count; i++) bodyOf[i] = colliders[i].GetComponent<Rigidbody>();
             foreach (GameObject g in Engine.objects)
             {
                 Rigidbody rb = g.activeInHierarchy ? g.GetComponent<Rigidbody>() : null;
