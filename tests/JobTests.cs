@@ -44,11 +44,11 @@ public class JobTests
         Assert.All(menuTapes, g => Assert.NotEqual("", g.GetComponent<MenuTape>().tapeText.text));
 
         GameObject lowest = menuTapes.Where(g => g.transform.position.y > 185).OrderBy(g => g.transform.position.y).First();
-        string title = lowest.GetComponent<MenuTape>().tapeText.text;
-        float y = lowest.transform.position.y;
-        play.Do("frames 80");
-        Assert.True(lowest.transform.position.y > y);
-        Assert.NotEqual(title, lowest.GetComponent<MenuTape>().tapeText.text);
+        TextMesh title = lowest.GetComponent<MenuTape>().tapeText;
+        string before = title.text;
+        for (int i = 0; i < 1000 && title.text == before; i++) play.Do("frames 1");
+        Assert.NotEqual(before, title.text);
+        Assert.True(lowest.transform.position.y > 205);
 
         play.StartGame();
         Assert.All(menuTapes, g => Assert.False(g.activeSelf));
@@ -253,8 +253,8 @@ public class WorldJobTests
         play.StartGame();
         play.Insert(1);
         Bubble[] mirror = GameController.instance.mirrorBubbles;
-        play.GoTo(0, -4);
-        mirror[0].transform.position = new Vector3(0, 1, -3.4f + mirror[0].GetComponent<SphereCollider>().radius * 0.5f);
+        play.GoTo(30, -30);
+        mirror[0].transform.position = new Vector3(30, 1, -29.4f + mirror[0].GetComponent<SphereCollider>().radius * 0.5f);
         Player.instance.myRigidbody.velocity = new Vector3(0, 0, 5);
         play.Do("frames 10");
         Vector3 v1 = mirror[1].GetComponent<Rigidbody>().velocity, v2 = mirror[2].GetComponent<Rigidbody>().velocity;

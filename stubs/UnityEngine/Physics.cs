@@ -116,7 +116,7 @@ namespace UnityEngine
         static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
         static readonly bool[,] ignored = new bool[32, 32];
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
-        static HashSet<(Collider, Collider)> inTrigger = new HashSet<(Collider, Collider)>();
+        static List<(Collider, Collider)> inTrigger = new List<(Collider, Collider)>();
 
         public static void IgnoreLayerCollision(int a, int b, bool ignore = true)
         {
@@ -215,8 +215,8 @@ namespace UnityEngine
             }
             Array.Sort(order, (a, b) => boxes[a].min.x.CompareTo(boxes[b].min.x));
 
-            HashSet<(Collider, Collider)> nowTouching = new HashSet<(Collider, Collider)>();
-            HashSet<(Collider, Collider)> nowInTrigger = new HashSet<(Collider, Collider)>();
+            List<(Collider, Collider)> nowTouching = new List<(Collider, Collider)>();
+            List<(Collider, Collider)> nowInTrigger = new List<(Collider, Collider)>();
             Dictionary<(Collider, Collider), Vector3> impulses = new Dictionary<(Collider, Collider), Vector3>();
             for (int oi = 0; oi < order.Length; oi++)
             {
@@ -245,9 +245,10 @@ namespace UnityEngine
                 Engine.Send(a.gameObject, message, b);
                 Engine.Send(b.gameObject, message, a);
             }
+            HashSet<(Collider, Collider)> stillIn = new HashSet<(Collider, Collider)>(nowInTrigger);
             foreach ((Collider a, Collider b) in inTrigger)
             {
-                if (nowInTrigger.Contains((a, b)) || !a.gameObject.activeInHierarchy || !b.gameObject.activeInHierarchy) continue;
+                if (stillIn.Contains((a, b)) || !a.gameObject.activeInHierarchy || !b.gameObject.activeInHierarchy) continue;
                 Engine.Send(a.gameObject, "OnTriggerExit", b);
                 Engine.Send(b.gameObject, "OnTriggerExit", a);
             }
@@ -259,7 +260,7 @@ namespace UnityEngine
                 Engine.Send(b.gameObject, "OnCollisionEnter", new Collision { impulse = -impulse });
             }
             inTrigger = nowInTrigger;
-            touching = nowTouching;
+            touching = new HashSet<(Collider, Collider)>(nowTouching);
         }
 
         static bool Overlap(Bounds a, Bounds b, float tolerance)
