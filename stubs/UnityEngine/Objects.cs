@@ -33,7 +33,7 @@ namespace UnityEngine
 
         static readonly Dictionary<Type, List<FieldInfo>> fieldsOf = new Dictionary<Type, List<FieldInfo>>();
 
-        internal static List<FieldInfo> Fields(Type type)
+        static List<FieldInfo> Fields(Type type)
         {
             if (!fieldsOf.TryGetValue(type, out List<FieldInfo> fields))
             {
