@@ -8,7 +8,8 @@ using UnityEngine.UI;
 /// <summary>
 /// Builds the game's two levels in code, with the objects and field values that the scripts read,
 /// as the game's scenes would hold them. The art is a blank placeholder: box meshes whose vertices
-/// carry colours, blank audio clips and materials with no shader.
+/// carry colours, blank audio clips (the music's samples hold a plain tone) and materials with no
+/// shader.
 /// </summary>
 public static class Levels
 {
@@ -280,7 +281,7 @@ public static class Levels
         for (int i = 0; i < 3; i++)
         {
             m.audioSources[i] = Obj("Track" + i, Vector3.zero, m.transform).AddComponent<AudioSource>();
-            m.audioClips[i] = Blank("Sample" + i, 88200);
+            m.audioClips[i] = Tone("Sample" + i, 88200);
         }
         m.numberOfNotes = 32;
         m.loopTime = 8;
@@ -451,6 +452,16 @@ public static class Levels
     static AudioClip Blank(string name, int samples)
     {
         return AudioClip.Create(name, samples, 1, 44100, false);
+    }
+
+    /// <summary>A plain sine tone, so that a playing track has a loudness.</summary>
+    static AudioClip Tone(string name, int samples)
+    {
+        AudioClip clip = Blank(name, samples);
+        float[] tone = new float[samples];
+        for (int i = 0; i < samples; i++) tone[i] = Mathf.Sin(2 * Mathf.PI * 440 * i / clip.frequency);
+        clip.SetData(tone, 0);
+        return clip;
     }
 
     static TextAsset Data(string file)

@@ -266,10 +266,10 @@ public class Apparition : MonoBehaviour {
             }
             
             this.subText.text = this.section;
+            this.currentTalkTime = 0;
 
             while (this.sectionLength > 0)
             {
-                this.currentTalkTime = 0;
                 this.wordClip = this.voiceQueue.Dequeue();
                 this.myAudioSource.clip = this.voiceClips [this.wordClip];
                 this.voiceQueue.Enqueue (this.wordClip);

@@ -645,8 +645,8 @@ public class GameController : MonoBehaviour
 
     void PlaceBubbles()
     {
-        // bubbleSize here is still the value left from the previous placement, read before it is
-        // refreshed below.
+        bubbleSize = bubbleCentreMaterial.GetFloat("_Scale");
+
         if (Random.value < 0.5f)
         {
             currentPosition = Vector3.up * (Random.Range(1 + bubbleSize * 0.5f, 1 + bubbleSize));
@@ -655,8 +655,6 @@ public class GameController : MonoBehaviour
         {
             currentPosition = Vector3.up * (Random.Range(-bubbleSize * 0.5f, -bubbleSize));
         }
-
-        bubbleSize = bubbleCentreMaterial.GetFloat("_Scale");
 
         centreBubble.TurnOn(currentPosition, bubbleSize);
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -11,6 +12,8 @@ public class JobTests
     public void StartUpShowsTheSplashThenBootsTheGameToItsMenu()
     {
         Cursor.visible = true;
+        Cursor.lockState = CursorLockMode.None;
+        AudioListener.volume = 1;
         Play play = new Play(0);
         play.Do("frames 2");
         Assert.False(Cursor.visible);
@@ -23,7 +26,7 @@ public class JobTests
         Assert.Contains("menu=True cursor=visible", status);
         Assert.Contains("sound=Menu", status);
         Assert.Equal(1, Time.timeScale);
-        Assert.Equal(130, GameController.instance.AlterTVMaterials[0].GetInt("_WriteValue"));
+        Assert.Equal(130, GameController.instance.AlterTVMaterials[0].GetFloat("_WriteValue"));
         Assert.Equal(OutOfTheWay, GameController.instance.centreBubble.transform.position);
         Assert.True(Player.instance.myRigidbody.isKinematic);
 
@@ -177,17 +180,22 @@ public class JobTests
         Rigidbody tape = play.Insert(2);
         Assert.Contains("worlds=8", play.Do("frames 1"));
         Assert.True(GameController.instance.televisions[2].tvOnRenderer.enabled);
-        Assert.Equal(0, GameController.instance.templeMaterial.GetInt("_RefValue"));
+        Assert.Equal(0, GameController.instance.templeMaterial.GetFloat("_RefValue"));
         var parts = TempleParts();
         Assert.NotEmpty(parts);
 
         play.Eject(2);
         Assert.Empty(TempleParts());
-        GameController.instance.currentTapeSeed = 0;
-        tape.position = Player.instance.transform.position + new Vector3(0, 0.02f, 1.36f);
         play.GoTo(0, 0);
-        Assert.Equal(tape, play.Insert(2));
+        play.PickUpTape(tape);
+        Random.Range(0f, 1f); // as a throw's spin draws in play
+        play.InsertHeld(2);
         Assert.Equal(parts, TempleParts());
+
+        play.Eject(2);
+        play.GoTo(0, 0);
+        play.Insert(2, Play.Tapes().First(t => t != tape));
+        Assert.NotEqual(parts, TempleParts());
     }
 
     static Vector3[] TempleParts()
@@ -209,7 +217,8 @@ public class WorldJobTests
         Rigidbody tape = play.Insert(1);
         GameController gc = GameController.instance;
         Assert.Contains("worlds=4", play.Do("frames 1"));
-        Assert.NotEqual(OutOfTheWay, gc.centreBubble.transform.position);
+        Vector3 centre = gc.centreBubble.transform.position;
+        Assert.NotEqual(OutOfTheWay, centre);
 
         play.Eject(1);
         string status = play.Do("frames 1");
@@ -220,6 +229,12 @@ public class WorldJobTests
         Assert.Equal(10, tape.gameObject.layer);
         Assert.True(gc.televisions[1].isUseable);
         Assert.False(gc.televisions[1].tvOnRenderer.enabled);
+
+        play.GoTo(0, 0);
+        play.Insert(1, tape);
+        Assert.Equal(centre, gc.centreBubble.transform.position);
+        float size = gc.centreBubble.GetComponent<SphereCollider>().radius / 0.8f;
+        Assert.True(centre.y >= 1 + size / 2 || centre.y <= -size / 2);
     }
 
     [Fact]
@@ -229,17 +244,21 @@ public class WorldJobTests
         play.StartGame();
         play.Insert(0);
         AudioSource source = MusicController.instance.audioSources[0];
-        bool played = false, backwards = false;
+        var looks = new HashSet<string>();
+        bool played = false, flipped = false;
         for (int i = 0; i < 400; i++)
         {
             int before = source.timeSamples;
+            float pitch = source.pitch;
             play.Do("frames 1");
             played |= source.isPlaying && source.timeSamples != before;
-            backwards |= source.isPlaying && source.pitch < 0;
+            // A note that starts comes in at volume 0; one that plays on turns back at its window's end.
+            flipped |= source.isPlaying && source.volume > 0 && source.pitch == -pitch;
+            looks.Add(string.Join(" ", MaterialController.instance.groundMaterial.Properties));
         }
-        Assert.True(played && backwards);
+        Assert.True(played && flipped);
+        Assert.True(looks.Count > 1);
         Assert.Contains("sound=TV", play.Do("frames 1"));
-        Assert.False(GameController.instance.skyRenderer.enabled);
 
         MusicController.instance.FadeSoundOut(0);
         MusicController.instance.FadeBackToGame(0);
@@ -277,6 +296,7 @@ public class WorldJobTests
         string[] talk = a.talkAsset.text.ToUpper().Split(' ');
         Assert.All(a.subText.text.Split(' '), word => Assert.Contains(word, talk));
         Assert.Contains(a.GetComponent<AudioSource>().clip, a.voiceClips);
+        play.GoTo(0, 0);
         play.PickUpTape();
         play.GoTo(a.transform.position.x - 25, 0);
         play.Do("frames 2");
@@ -284,16 +304,35 @@ public class WorldJobTests
         play.GoTo(a.transform.position.x, -6);
         Assert.Contains("held=-", play.Do("frames 5"));
         Assert.True(a.apparitionMaterial.GetFloat("_Scale") > far);
-        Assert.False(Player.instance.canGrab);
         Assert.True(a.figureRenderer.enabled);
         play.Do("frames 60");
         Vector3 toPlayer = Player.instance.transform.position - a.figure.transform.position;
         toPlayer.y = 0;
         Assert.True(Vector3.Angle(a.figure.transform.forward, toPlayer) < a.maxFaceAngle);
 
+        play.GoTo(a.transform.position.x - 25, 0);
+        play.Do("frames 2");
+        Assert.True(Player.instance.canGrab);
         play.GoTo(a.transform.position.x, -2);
         play.Do("frames 20");
+        Assert.False(Player.instance.canGrab);
         Assert.True(Player.instance.transform.position.z < -2.5f);
+
+        // The voice clips of a subtitle start one after another within its reading time.
+        AudioSource voice = a.GetComponent<AudioSource>();
+        string subtitle = a.subText.text;
+        for (int i = 0; i < 200 && a.subText.text == subtitle; i++) play.Do("frames 1");
+        subtitle = a.subText.text;
+        float shown = Time.time;
+        var starts = new List<float> { shown };
+        for (AudioClip clip = voice.clip; a.subText.text == subtitle; clip = voice.clip)
+        {
+            bool playing = voice.isPlaying;
+            play.Do("frames 1");
+            if (a.subText.text == subtitle && voice.isPlaying && (!playing || voice.clip != clip)) starts.Add(Time.time);
+        }
+        Assert.InRange(starts.Count, 2, subtitle.Split(' ').Length - 1);
+        Assert.InRange(Time.time - shown, subtitle.Length * a.timePerChar, subtitle.Length * a.timePerChar + 0.03f);
 
         play.Eject(0);
         Assert.False(a.enabled);

@@ -47,18 +47,18 @@ public class Play
             .Select(g => g.GetComponent<Rigidbody>()).OrderBy(r => Vector3.Distance(r.position, Player.instance.transform.position)).ToList();
     }
 
-    /// <summary>Lays the nearest tape on the floor where the player looks down, and looks down at it.</summary>
-    public Rigidbody LookAtTape()
+    /// <summary>Lays the tape, or the nearest one, on the floor where the player looks down, and looks down at it.</summary>
+    public Rigidbody LookAtTape(Rigidbody tape = null)
     {
-        Rigidbody tape = Tapes()[0];
+        tape = tape ?? Tapes()[0];
         tape.position = Player.instance.transform.position + new Vector3(0, 0.02f, 1.36f);
         Do("axis Mouse Y -1", "frames 18", "axis Mouse Y 0", "frames 2");
         return tape;
     }
 
-    public Rigidbody PickUpTape()
+    public Rigidbody PickUpTape(Rigidbody tape = null)
     {
-        Rigidbody tape = LookAtTape();
+        tape = LookAtTape(tape);
         Do("key Mouse0", "axis Mouse Y 1", "frames 18", "axis Mouse Y 0", "frames 20");
         return tape;
     }
@@ -69,13 +69,19 @@ public class Play
         Player.instance.myRigidbody.velocity = Vector3.zero;
     }
 
-    /// <summary>Takes a tape to the TV, clicks it in and waits for the world to open.</summary>
-    public Rigidbody Insert(int tv)
+    /// <summary>Picks up the tape, or the nearest one, and inserts it.</summary>
+    public Rigidbody Insert(int tv, Rigidbody tape = null)
     {
-        Rigidbody tape = PickUpTape();
+        tape = PickUpTape(tape);
+        InsertHeld(tv);
+        return tape;
+    }
+
+    /// <summary>Takes the held tape to the TV, clicks it in and waits for the world to open.</summary>
+    public void InsertHeld(int tv)
+    {
         GoTo(-4 + 4 * tv, 3.3f);
         Do("frames 30", "key Mouse0", "frames 200");
-        return tape;
     }
 
     /// <summary>Clicks the TV, facing it with empty hands, and waits for the world to close.</summary>

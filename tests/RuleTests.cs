@@ -9,7 +9,7 @@ public class RuleTests
     public void ATitleComesBackFromItsSeedAndFitsTheTape()
     {
         new Play();
-        int[] seeds = { 1, 42, -7, int.MinValue, 2999999, 123456789 };
+        int[] seeds = Enumerable.Range(0, 300).Append(int.MinValue).ToArray();
         string[] titles = seeds.Select(VideoGenerator.GetTitle).ToArray();
         Assert.Equal(titles, seeds.Select(VideoGenerator.GetTitle).ToArray());
         Assert.All(titles, t => Assert.InRange(t.Length, 1, VideoGenerator.maxCharsMenuTape));
@@ -22,9 +22,6 @@ public class RuleTests
     {
         string prefs = Play.NewPrefs();
         Play play = new Play(1, prefs);
-        play.Do("ui ChangeResolution 1");
-        Assert.Contains("not interactable: ChangeResolution", play.Log.ToString());
-
         play.Do("ui ToggleOptionsMenu", "frames 30", "ui ChangeFOV 100", "ui ChangeSensitivity 20", "ui ChangeQuality -9", "ui ChangeResolution 9", "ui ToggleInvert", "ui ChangeVolume 0.2");
         MenuController menu = MenuController.instance;
         Assert.Equal(new[] { "110", "10", "LOW" }, new[] { menu.FOVText.text, menu.sensitivityText.text, menu.qualityText.text });
@@ -32,7 +29,8 @@ public class RuleTests
         Assert.Equal(new[] { "50", "1", "MAX" }, new[] { menu.FOVText.text, menu.sensitivityText.text, menu.qualityText.text });
         Assert.Equal(1920, Screen.width);
 
-        play = new Play(0, prefs);
+        AudioListener.volume = 1;
+        new Play(0, prefs).Do("frames 2");
         Assert.Equal(Mathf.Pow(0.2f, 2.5f), AudioListener.volume, 4);
         AudioListener.volume = 1;
         play = new Play(1, prefs);

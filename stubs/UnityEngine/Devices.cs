@@ -119,7 +119,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Samples and a frequency; the host makes blank ones.</summary>
+    /// <summary>Samples and a frequency; the host makes blank ones, or writes a tone into them.</summary>
     public class AudioClip : Object
     {
         public int samples { get; private set; }
@@ -130,16 +130,23 @@ namespace UnityEngine
         {
             return new AudioClip { name = name, samples = lengthSamples, frequency = frequency, data = new float[lengthSamples] };
         }
+
+        public void SetData(float[] data, int offsetSamples) { Array.Copy(data, 0, this.data, offsetSamples, data.Length); }
     }
 
-    /// <summary>Playing moves timeSamples on with game time, backwards below pitch 0.</summary>
+    /// <summary>
+    /// Playing moves timeSamples on with game time, backwards below pitch 0; at the clip's end, or
+    /// stopped, it goes back to the clip's start. Volume stays within 0..1.
+    /// </summary>
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f;
+        public float volume { get; set => field = Mathf.Clamp01(value); } = 1f;
         public float pitch = 1f;
         public bool isPlaying { get; private set; }
         double position;
+        AudioClip oneShot;
+        float oneShotVolume;
 
         public int timeSamples
         {
@@ -148,18 +155,14 @@ namespace UnityEngine
         }
 
         public void Play() { isPlaying = clip != null; }
-        public void Stop() { isPlaying = false; }
-        public void PlayOneShot(AudioClip oneShot, float volumeScale) { }
+        public void Stop() { isPlaying = false; position = 0; }
+        public void PlayOneShot(AudioClip oneShot, float volumeScale) { this.oneShot = oneShot; oneShotVolume = volumeScale; }
 
         internal void Advance(float dt)
         {
             if (!isPlaying) return;
             position += pitch * clip.frequency * dt;
-            if (position < 0 || position >= clip.samples)
-            {
-                position = Math.Max(0, Math.Min(position, clip.samples - 1));
-                isPlaying = false;
-            }
+            if (position < 0 || position >= clip.samples) Stop();
         }
 
         /// <summary>The samples last played, times volume.</summary>

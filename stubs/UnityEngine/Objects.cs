@@ -345,7 +345,6 @@ namespace UnityEngine
         public void SetVector(string property, Vector4 value) { properties[property] = value; }
         public void SetTexture(string property, Texture value) { properties[property] = value; }
         public float GetFloat(string property) { return properties.TryGetValue(property, out object v) ? Convert.ToSingle(v) : 0f; }
-        public int GetInt(string property) { return properties.TryGetValue(property, out object v) ? Convert.ToInt32(v) : 0; }
     }
 
     public static class Shader

@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public enum ForceMode { Force, Impulse }
 
-    public enum RigidbodyConstraints { None = 0, FreezeRotation = 112, FreezeAll = 126 }
+    public enum RigidbodyConstraints { FreezeRotation = 112, FreezeAll = 126 }
 
     public class PhysicMaterial : Object
     {
