@@ -47,7 +47,7 @@ public class Apparition : MonoBehaviour {
     private string word;
     private int wordClip;
     private string section;
-    private int sectionLength;
+    private int sectionLength, sectionClips;
     private float currentTalkTime;
     private AudioSource myAudioSource;
 
@@ -114,6 +114,12 @@ public class Apparition : MonoBehaviour {
     {
         this.isTalking = false;
         this.enabled = false;
+        // Update no longer runs to give these back once the player walks away.
+        if (this.figureRenderer.enabled)
+        {
+            this.subsCamera.enabled = false;
+            Player.instance.canGrab = true;
+        }
         this.figureRenderer.enabled = false;
         this.transform.position = this.outOfTheWay;
     }
@@ -256,7 +262,7 @@ public class Apparition : MonoBehaviour {
 
             // Words are appended while the subtitle stays shorter than maxSectionLength
             // characters; sectionLength counts only the appended words, so one voice clip plays
-            // for each word after the first.
+            // for each word after the first, and one for a subtitle of a single word.
             while (this.section.Length + this.phraseQueue.Peek().Length < this.maxSectionLength)
             {
                 this.word = this.phraseQueue.Dequeue();
@@ -264,6 +270,8 @@ public class Apparition : MonoBehaviour {
                 this.phraseQueue.Enqueue (this.word);
                 this.sectionLength ++;
             }
+            this.sectionLength = Mathf.Max (this.sectionLength, 1);
+            this.sectionClips = this.sectionLength;
             
             this.subText.text = this.section;
             this.currentTalkTime = 0;
@@ -276,8 +284,9 @@ public class Apparition : MonoBehaviour {
                 this.myAudioSource.Play();
 
                 // Each clip's time slot is the subtitle's reading time split evenly, e.g. 30
-                // characters at 0.05 each across 3 clips gives 0.5 each.
-                while (this.isTalking && this.currentTalkTime < (this.section.Length * this.timePerChar) / this.sectionLength)
+                // characters at 0.05 each across 3 clips gives 0.5 each; the timer runs on over
+                // the subtitle, so each clip waits until the slots so far have passed.
+                while (this.isTalking && this.currentTalkTime < (this.section.Length * this.timePerChar) * (this.sectionClips - this.sectionLength + 1) / this.sectionClips)
                 {
                     yield return null;
                     this.currentTalkTime += Time.deltaTime;

@@ -276,10 +276,11 @@ public class GameController : MonoBehaviour
                     sphere[count].transform.localScale = Vector3.one * sphereScale[count];
 
                     // MoveTowards may stop just short of zero, so a small threshold ends the
-                    // shrink.
+                    // shrink, and the snap to zero keeps it from ending twice.
                     if (sphereScale[count] < 0.001f)
                     {
                         CompleteDeGen(count);
+                        sphereScale[count] = 0;
                     }
                 }
                 else if (sphereScale[count] < sphereTarget[count])

@@ -143,6 +143,8 @@ public class Player : MonoBehaviour
             this.tapeCollider.material = this.tapePhysics;
             this.grabbedRigidbody.AddTorque(Random.insideUnitSphere * this.throwSpin);
             this.grabbedRigidbody = null;
+
+            this.canGrab = true;
         }
     }
 
@@ -504,8 +506,8 @@ public class Player : MonoBehaviour
         }
         else
         {
-            // While airborne this is set again on every frame the probe misses.
-            this.leftGroundTime = Time.time;
+            // Set on the first frame the probe misses, so the leeway runs from leaving the ground.
+            if (this.isGrounded) this.leftGroundTime = Time.time;
             this.isGrounded = false;
         }
     }

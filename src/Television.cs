@@ -63,7 +63,7 @@ public class Television : MonoBehaviour
 	{
 		enabled = false;
 		Player.instance.inTvZone = false;
-		Player.grabDist = Vector3.Distance(Player.instance.holdPosition.position, sinPos);
+		Player.grabDist = Vector3.Distance(Player.instance.holdPosition.position, tapeInsertPos.position);
 		Player.instance.inTvTrigger = null;
 
 	}
@@ -74,7 +74,7 @@ public class Television : MonoBehaviour
 		{
 			if (!Player.instance.tapeMoving && !MenuController.instance.inMenu && Vector3.Dot(Player.instance.playerCameraTransform.forward, (transform.position - Player.instance.playerHeadTransform.position).normalized) > facingTolerance)
 			{
-				Player.grabDist = Vector3.Distance(Player.instance.holdPosition.position, sinPos);
+				Player.grabDist = Vector3.Distance(Player.instance.holdPosition.position, tapeInsertPos.position);
 				Player.instance.inTvZone = true;
 
 				increment += Time.deltaTime * sinSpeed;
@@ -111,7 +111,7 @@ public class Television : MonoBehaviour
 			}
 			else
 			{
-				Player.grabDist = Vector3.Distance(Player.instance.holdPosition.position, sinPos);
+				Player.grabDist = Vector3.Distance(Player.instance.holdPosition.position, tapeInsertPos.position);
 				Player.instance.inTvZone = false;
 			}
 		}

@@ -44,6 +44,8 @@ public class TextureCam : MonoBehaviour {
 		
 		Random.seed = currentBubbleSeed;
 		
+		transform.localPosition = bubbleTexPos;
+		
 		// Each of the two bubble textures draws its own parameters from the seeded sequence, so
 		// the two differ but both can be reproduced.
 		for (count = 0; count < 2; count++)
@@ -149,8 +151,7 @@ public class TextureCam : MonoBehaviour {
 		templeGenTex2.SetFloat("_ColorScale", Random.Range(0.001f, 0.01f));
 		templeGenTex2.SetFloat("_PatternScale", Random.Range(1f, 7.5f));
 		
-		// Only the temple render moves the camera; the bubble renders use whatever position the
-		// camera last had.
+		// Each render moves the camera to its own place first.
 		transform.localPosition = templeTexPos;
 		
 		texCam.targetTexture = templeTex;

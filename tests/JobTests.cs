@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -177,7 +178,12 @@ public class JobTests
     {
         Play play = new Play();
         play.StartGame();
-        Rigidbody tape = play.Insert(2);
+        Rigidbody tape = play.PickUpTape();
+        play.GoTo(4, 3.3f);
+        play.Do("frames 30");
+        // The held tape eases into the slot over the distance from the hold point to the slot.
+        Assert.Equal(Vector3.Distance(Player.instance.holdPosition.position, GameController.instance.televisions[2].tapeInsertPos.position), Player.grabDist, 1);
+        play.Do("key Mouse0", "frames 200");
         Assert.Contains("worlds=8", play.Do("frames 1"));
         Assert.True(GameController.instance.televisions[2].tvOnRenderer.enabled);
         Assert.Equal(0, GameController.instance.templeMaterial.GetFloat("_RefValue"));
@@ -219,6 +225,7 @@ public class WorldJobTests
         Assert.Contains("worlds=4", play.Do("frames 1"));
         Vector3 centre = gc.centreBubble.transform.position;
         Assert.NotEqual(OutOfTheWay, centre);
+        Assert.Equal(TextureCam.instance.bubbleTexPos, TextureCam.instance.transform.position);
 
         play.Eject(1);
         string status = play.Do("frames 1");
@@ -334,7 +341,16 @@ public class WorldJobTests
         Assert.InRange(starts.Count, 2, subtitle.Split(' ').Length - 1);
         Assert.InRange(Time.time - shown, subtitle.Length * a.timePerChar, subtitle.Length * a.timePerChar + 0.03f);
 
-        play.Eject(0);
+        // A subtitle that no second word fits into is shown alone, and talking goes on.
+        a.maxSectionLength = 1;
+        Assert.True(Task.Run(() => play.Do("frames 100")).Wait(20000));
+        Assert.DoesNotContain(" ", a.subText.text);
+
+        // Ejected while the figure shows (placed where TurnOn may put it), it gives grabbing back.
+        a.transform.position = new Vector3(10, 2.5f, 0);
+        play.Eject(2);
+        Assert.True(Player.instance.canGrab);
+        Assert.False(a.subsCamera.enabled);
         Assert.False(a.enabled);
         Assert.Contains("subtitle=-", play.Do("frames 1"));
     }

@@ -74,7 +74,12 @@ public class RuleTests
         Play play = new Play();
         play.StartGame();
         Player p = Player.instance;
-        play.Do("key Jump", "frames 5", "key Jump", "frames 100");
+        // Falling with no jump begun, a jump pressed past the leeway of leaving the ground is not made.
+        p.transform.position = new Vector3(0, 5, 0);
+        play.Do("frames 20", "key Jump", "frames 2");
+        Assert.True(p.myRigidbody.velocity.y < 0);
+
+        play.Do("frames 100", "key Jump", "frames 5", "key Jump", "frames 100");
         Assert.Contains("grounded=True", play.Do("frames 1"));
         Assert.True(p.transform.position.y < 0.01f && !p.jumped);
 
