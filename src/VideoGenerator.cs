@@ -168,19 +168,19 @@ public class VideoGenerator : MonoBehaviour {
 
 			currentPrefab.GetComponent<Rigidbody>().sleepThreshold = 1f;
 
-			Mesh whyIsThisSoAwkward = currentPrefab.GetComponent<MeshFilter>().mesh;
-			Vector3[] verts = whyIsThisSoAwkward.vertices;
+			Mesh tapeMesh = currentPrefab.GetComponent<MeshFilter>().mesh;
+			Vector3[] verts = tapeMesh.vertices;
 			Color[] colors = new Color[verts.Length];
 
 			for (int i = 0; i < verts.Length; i++) 
 			{
-				Color c = whyIsThisSoAwkward.colors[i];
+				Color c = tapeMesh.colors[i];
 				// Red vertex colour encodes the atlas cell: tape 70 → 70 mod 64 = 6 → 0.065. The
 				// +0.005 offset keeps the value in the middle of the cell.
 				c.r = Mathf.Repeat(count, 64f) / 100f + 0.005f;
 				colors[i] = c;
 			}
-			whyIsThisSoAwkward.colors = colors;
+			tapeMesh.colors = colors;
 			
 			// 64 tapes per material. More than 640 tapes overruns both the materials array and the
 			// seeds array.
