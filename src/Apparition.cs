@@ -69,9 +69,8 @@ public class Apparition : MonoBehaviour {
 
         // The shared mesh bounds are enlarged by 7 on each axis so the renderer is not culled
         // early; this changes the mesh asset for everything that shares it.
-        Bounds modes = this.GetComponent<MeshFilter>().sharedMesh.bounds;
-        Bounds new_modes = new Bounds(modes.center, modes.size + new Vector3(7, 7, 7));
-        this.GetComponent<MeshFilter>().sharedMesh.bounds = new_modes;
+        Bounds bounds = this.GetComponent<MeshFilter>().sharedMesh.bounds;
+        this.GetComponent<MeshFilter>().sharedMesh.bounds = new Bounds(bounds.center, bounds.size + new Vector3(7, 7, 7));
     }
     
     void Start () {

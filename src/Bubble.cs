@@ -19,8 +19,7 @@ public class Bubble : MonoBehaviour
 
         // The shared mesh bounds are enlarged by 10 on each axis so the bubble is not culled
         // early; this affects every user of the mesh.
-        Bounds new_bounds = new Bounds(this.GetComponent<MeshFilter>().sharedMesh.bounds.center, this.GetComponent<MeshFilter>().sharedMesh.bounds.size + new Vector3(10, 10, 10));
-        this.GetComponent<MeshFilter>().sharedMesh.bounds = new_bounds;
+        this.GetComponent<MeshFilter>().sharedMesh.bounds = new Bounds(this.GetComponent<MeshFilter>().sharedMesh.bounds.center, this.GetComponent<MeshFilter>().sharedMesh.bounds.size + new Vector3(10, 10, 10));
     }
 
     void Start()

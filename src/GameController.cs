@@ -163,8 +163,7 @@ public class GameController : MonoBehaviour
 
         // The ground mesh bounds are grown by 10 on each axis, which changes the bounds culling
         // uses; the shared mesh is altered for every user of it.
-        Bounds newbounds = new Bounds(altGroundRenderer.gameObject.GetComponent<MeshFilter>().sharedMesh.bounds.center, altGroundRenderer.gameObject.GetComponent<MeshFilter>().sharedMesh.bounds.size + new Vector3(10, 10, 10));
-        altGroundRenderer.gameObject.GetComponent<MeshFilter>().sharedMesh.bounds = newbounds;
+        altGroundRenderer.gameObject.GetComponent<MeshFilter>().sharedMesh.bounds = new Bounds(altGroundRenderer.gameObject.GetComponent<MeshFilter>().sharedMesh.bounds.center, altGroundRenderer.gameObject.GetComponent<MeshFilter>().sharedMesh.bounds.size + new Vector3(10, 10, 10));
 
         // Update stays off until a sphere begins moving.
         enabled = false;
