@@ -62,7 +62,6 @@ public class MenuTape : MonoBehaviour {
 	}
 
 	ColorHSL tempHSL;
-	Color tempCol;
 
 	public void GenerateTape(int seed){
 
@@ -75,27 +74,21 @@ public class MenuTape : MonoBehaviour {
 		tempHSL.l = Random.Range(0.45f,0.6f);
 		tempHSL.a = 1;
 
-		tempCol = tempHSL;
-
-		myMaterial.SetColor("_Color1", tempCol);
+		myMaterial.SetColor("_Color1", tempHSL);
 
 		tempHSL.h = Random.value;
 		tempHSL.s = Random.Range(0.6f,1f);
 		tempHSL.l = Random.Range(0.45f,0.6f);
 		tempHSL.a = 1;
 
-		tempCol = tempHSL;
-
-		myMaterial.SetColor("_Color2", tempCol);
+		myMaterial.SetColor("_Color2", tempHSL);
 
 		tempHSL.h = Random.value;
 		tempHSL.s = Random.Range(0.6f,1f);
 		tempHSL.l = Random.Range(0.45f,0.6f);
 		tempHSL.a = 1;
 		
-		tempCol = tempHSL;
-		
-		myMaterial.SetColor("_Color3", tempCol);
+		myMaterial.SetColor("_Color3", tempHSL);
 
 		myMaterial.SetFloat("_OffsetU", Random.value);
 		myMaterial.SetFloat("_OffsetV", Random.value);
