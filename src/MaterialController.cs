@@ -153,7 +153,7 @@ public class MaterialController : MonoBehaviour {
 		groundScales1.y = Random.Range(0.02f,0.075f);
 		groundScales1.z = Random.Range(0.02f,0.2f);
 		groundScales1.w = Random.Range(0.5f,8f);
-		groundScales2.x = Random.Range(0.05f,0.45f)*Mathf.Sign(Random.Range(-1f,1f));;
+		groundScales2.x = Random.Range(0.05f,0.45f)*Mathf.Sign(Random.Range(-1f,1f));
 		groundScales2.y = Random.Range(0.02f,0.075f);
 		groundScales2.z = Random.Range(0.02f,0.2f);
 		groundScales2.w = Random.Range(0.5f,8f);
